@@ -51,7 +51,7 @@ namespace GGJ2019.Scripts
 
         Color GetAlphaColor(Color color)
         {
-            time += Time.deltaTime * speed;
+            time += Time.unscaledDeltaTime * speed;
             // Hidden while the sine is non-negative and shown otherwise. With speed 5, each phase
             // lasts about 0.63 s.
             color.a = Mathf.Sin(time) >= 0 ? 0 : 1;
