@@ -9,19 +9,31 @@ using UnityEngine;
 
 public static class Host
 {
-    public static void Main() => Play(Console.In);
+    static readonly List<(KeyCode key, int from, int to)> presses = new List<(KeyCode key, int from, int to)>();
+    static Vector3? click;
+
+    public static void Main()
+    {
+        Start();
+        Run(Console.In);
+    }
+
+    /// <summary>Registers the scenes and starts the engine, which opens TitleScene.</summary>
+    public static void Start()
+    {
+        Engine.RegisterScene("TitleScene", Scenes.Title);
+        Engine.RegisterScene("GameScene", Scenes.Game);
+        Engine.Start("TitleScene");
+        presses.Clear();
+        click = null;
+    }
 
     /// <summary>
     /// Lines of the script: "&lt;seconds&gt; &lt;KeyCode&gt; [held seconds]", "&lt;seconds&gt; click &lt;x&gt; &lt;y&gt;",
     /// "&lt;seconds&gt; show" and "&lt;seconds&gt; quit". Seconds count frames since the start.
     /// </summary>
-    public static void Play(TextReader script)
+    public static void Run(TextReader script)
     {
-        Engine.RegisterScene("TitleScene", Scenes.Title);
-        Engine.RegisterScene("GameScene", Scenes.Game);
-        Engine.Start("TitleScene");
-        var presses = new List<(KeyCode key, int from, int to)>();
-        Vector3? click = null;
         string line;
         while ((line = script.ReadLine()) != null)
         {

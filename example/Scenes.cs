@@ -31,7 +31,7 @@ public static class Scenes
         Add<Rigidbody2D>(bomb);
         Box(bomb, 0.5f, 0.5f);
         Add<Animator>(bomb);
-        var timeBomb = Add<TimeBomb>(bomb, "explosionEffect", explosion, "remainingTime", 3f);
+        var timeBomb = Add<TimeBomb>(bomb, "explosionEffect", explosion, "remainingTime", 4f);
         Box(Obj("BombTrigger", 0, 0, bomb.transform, "Bomb"), 1.5f, 1.5f).isTrigger = true;
 
         Player<Player>("Player", -4);
@@ -47,12 +47,12 @@ public static class Scenes
             "startJingle", Sound(manager, "start"), "battleBgm", Sound(manager, "battle"), "countDownSe", Sound(manager, "countdown"));
 
         var canvas = Obj("Canvas", 0, 0).transform;
+        Add<ResultManager>(Obj("ResultManager", 0, 0), "player1WinPanelObject", Panel("Player1WinPanel", canvas),
+            "player2WinPanelObject", Panel("Player2WinPanel", canvas), "drawPanelObject", Panel("DrawPanel", canvas));
         Add<GameStartCountDownTextView>(Label("CountDownText", 0, 0, canvas), "gameManager", gameManager);
         Add<GameTimeTextView>(Label("GameTimeText", 0, 6.5f, canvas), "gameManager", gameManager);
         Add<PlayerNokoriBlockCountView>(Label("Player1BlockCount", -7.5f, 6.5f, canvas), "house", house1);
         Add<PlayerNokoriBlockCountView>(Label("Player2BlockCount", 7.5f, 6.5f, canvas), "house", house2);
-        Add<ResultManager>(Obj("ResultManager", 0, 0), "player1WinPanelObject", Panel("Player1WinPanel", canvas),
-            "player2WinPanelObject", Panel("Player2WinPanel", canvas), "drawPanelObject", Panel("DrawPanel", canvas));
     }
 
     static void Camera()
