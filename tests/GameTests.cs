@@ -285,10 +285,10 @@ public class GameTests
     {
         Round();
         Run("4.1 click 512 160; 4.2 click 992 160; 4.4 D 0.3; 4.9 E; 5.2 E 0.35; 9.5 show; 10 show");
-        Assert.Empty(Shown(9.5).Where(l => l.StartsWith("Explosion")));
+        Assert.DoesNotContain(Shown(9.5), l => l.StartsWith("Explosion"));
         Assert.Contains("Explosion (6.25, -6.25)", Shown(10));
         Assert.Contains("Explosion (5.50, -6.25)", Shown(10));
-        Assert.Empty(Shown(10).Where(l => l.StartsWith("Bomb")));
+        Assert.DoesNotContain(Shown(10), l => l.StartsWith("Bomb"));
         Assert.Equal(new[] { "HouseBlock (8.00, -6.00)", "HouseBlock (8.00, -5.00)" },
             Shown(10).Where(l => l.StartsWith("HouseBlock (7") || l.StartsWith("HouseBlock (8")));
     }
