@@ -46,7 +46,8 @@ namespace UnityEngine
         internal void Fire(IEnumerable<BoxCollider2D> colliders)
         {
             fired = true;
-            var hit = colliders.Where(c => Physics2D.Distance(c, transform.position) <= reach).Select(c => c.gameObject).Distinct().ToList();
+            var hit = colliders.Where(c => Physics2D.Alive(c) && Physics2D.Distance(c, transform.position) <= reach)
+                .Select(c => c.gameObject).Distinct().ToList();
             hits = hit.Count;
             hit.ForEach(go => Engine.Broadcast(go, "OnParticleCollision", gameObject));
         }
@@ -58,7 +59,7 @@ namespace UnityEngine
         static HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
         static HashSet<(BoxCollider2D, BoxCollider2D)> overlaps = new HashSet<(BoxCollider2D, BoxCollider2D)>();
 
-        static bool Alive(Component c) => c && !Engine.destroying.Any(go => c.transform.IsChildOf(go.transform));
+        internal static bool Alive(Component c) => c && !Engine.destroying.Any(go => c.transform.IsChildOf(go.transform));
 
         static Transform Root(Component c) => c.transform.parent ? Root(c.transform.parent) : c.transform;
 
@@ -94,7 +95,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             var colliders = Engine.Live<BoxCollider2D>().Where(Alive).ToList();
-            foreach (var ps in Engine.Live<ParticleSystem>().Where(p => !p.fired && Alive(p))) ps.Fire(colliders);
+            foreach (var ps in Engine.Live<ParticleSystem>().Where(p => !p.fired)) ps.Fire(colliders);
             colliders = colliders.Where(Alive).ToList();
             var solid = colliders.Where(c => !c.isTrigger).ToList();
             var newContacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
