@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 public class GameTests
 {
     // Player 1 walks to a clicked bomb, picks it up and throws it at 80°; it lands beside house 2
-    // when its fuse ends at 9.57 s.
+    // and its fuse ends at 9.57 s.
     const string Throw = "4.1 click 512 160; 4.4 D 0.3; 4.9 E; 5.2 E 0.35";
 
     StringWriter output;
