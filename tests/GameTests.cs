@@ -284,7 +284,7 @@ public class GameTests
     public void Explosion_AfterTheFuse_DestroysBlocksAndSetsOffOtherBombs()
     {
         Round();
-        Run("4.1 click 512 160; 4.2 click 992 160; 4.4 D 0.3; 4.9 E; 5.2 E 0.35; 9.5 show; 10 show");
+        Run("4.05 click 992 160; " + Throw + "; 9.5 show; 10 show");
         Assert.DoesNotContain(Shown(9.5), l => l.StartsWith("Explosion"));
         Assert.Contains("Explosion (6.25, -6.25)", Shown(10));
         Assert.Contains("Explosion (5.50, -6.25)", Shown(10));

@@ -98,6 +98,7 @@ namespace UnityEngine
             foreach (var ps in Engine.Live<ParticleSystem>().Where(p => !p.fired)) ps.Fire(colliders);
             colliders = colliders.Where(Alive).ToList();
             var solid = colliders.Where(c => !c.isTrigger).ToList();
+            var blockers = solid.Where(c => !Dynamic(c)).ToList();
             var newContacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             foreach (var body in Engine.Live<Rigidbody2D>().Where(Alive))
             {
@@ -107,7 +108,7 @@ namespace UnityEngine
                 body.velocity += (gravity + force * (1 / body.mass)) * dt;
                 body.transform.position += (Vector3)(body.velocity * dt);
                 foreach (var own in solid.Where(c => c.gameObject == body.gameObject))
-                    foreach (var other in solid.Where(c => !Dynamic(c) && Root(c) != Root(own) && Overlap(own, c)))
+                    foreach (var other in blockers.Where(c => Root(c) != Root(own) && Overlap(own, c)))
                     {
                         // Pushed out along the shallower axis; a landing leaves the vertical speed exactly 0.
                         var (ca, ha) = Box(own);

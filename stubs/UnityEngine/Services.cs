@@ -131,7 +131,7 @@ namespace UnityEngine.UI
             get => value;
             set
             {
-                if (this.value != value && this && gameObject.activeInHierarchy) Engine.Log($"text {gameObject.name} \"{value}\"");
+                if (this.value != value && gameObject.activeInHierarchy) Engine.Log($"text {gameObject.name} \"{value}\"");
                 this.value = value;
             }
         }
