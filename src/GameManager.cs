@@ -73,16 +73,15 @@ namespace GGJ2019.Scripts
             {
                 // Player input is ignored until this state is set.
                 gameState = GameState.PLAYING;
-                gameTimeObservable.Connect();
-                battleBgm.Play();
+                gameTimeObservable.Connect().AddTo(this);
+                startJingle.Play();
 
-                // Emits 2 and 1, then plays the battle BGM again two seconds in. Play on an
-                // AudioSource that is already playing restarts it.
+                // Emits 2 and 1, then starts the battle BGM two seconds in, after the start jingle.
                 Observable.Timer(TimeSpan.FromSeconds(0d), TimeSpan.FromSeconds(1))
                     .Select(x => (int)(2 - x))
                     .TakeWhile(x => x > 0)
-                    .Subscribe(_ => { }, () => battleBgm.Play());
-            });
+                    .Subscribe(_ => { }, () => battleBgm.Play()).AddTo(this);
+            }).AddTo(this);
 
             gameTimeObservable
                 .Subscribe(_ => { },
@@ -104,12 +103,12 @@ namespace GGJ2019.Scripts
                         {
                             ResultManager.Instance().Player2Win();
                         }
-                    });
+                    }).AddTo(this);
         }
 
         void Start()
         {
-            gameStartCountDownObservable.Connect();
+            gameStartCountDownObservable.Connect().AddTo(this);
 
             // A house losing its last block ends the round at once with a win for the other
             // player.
@@ -119,7 +118,7 @@ namespace GGJ2019.Scripts
                 {
                     battleBgm.Stop();
                     ResultManager.Instance().Player2Win();
-                });
+                }).AddTo(this);
 
             player2House.BlockCountAsObservable()
                 .Where(count => count == 0)
@@ -127,7 +126,7 @@ namespace GGJ2019.Scripts
                 {
                     battleBgm.Stop();
                     ResultManager.Instance().Player1Win();
-                });
+                }).AddTo(this);
         }
 
         public GameState GetGameState()

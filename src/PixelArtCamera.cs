@@ -16,9 +16,9 @@ namespace GGJ2019.Scripts
 
         private void UpdateSize()
         {
-            // Whole-number scale factors keep each art pixel an equal block of screen pixels.
-            int SizeScaleX = (int)(Screen.width / displayArea.x);
-            int SizeScaleY = (int)(Screen.height / displayArea.y);
+            // Whole-number scale factors, at least 1, keep each art pixel an equal block of screen pixels.
+            int SizeScaleX = Mathf.Max(1, (int)(Screen.width / displayArea.x));
+            int SizeScaleY = Mathf.Max(1, (int)(Screen.height / displayArea.y));
 
             int MinSizeScale = 1;
             //画面の縦横サイズに対して足りないほうにカメラを合わせる

@@ -27,7 +27,7 @@ namespace GGJ2019.Scripts
         public bool isCarry
         {
             get { return currentCarryingBomb != null; }
-            protected set { isCarry = value; }
+            protected set { }
         }
         /// <summary>
         /// -1, 0 or 1, from A and D.

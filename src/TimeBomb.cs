@@ -54,12 +54,13 @@ namespace GGJ2019.Scripts
         {
             var ps = other.GetComponent<ParticleSystem>();
             // The array length alone decides whether the bomb explodes. Any positive collision
-            // size makes it blow up on the first iteration.
+            // size makes it blow up once, on the first iteration.
             var collisonEvent = new ParticleCollisionEvent[ps.GetSafeCollisionEventSize()];
 
             foreach (var collision in collisonEvent)
             {
                 Explode();
+                break;
             }
         }
     }

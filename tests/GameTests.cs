@@ -125,7 +125,7 @@ public class GameTests
     {
         Run("1 Return; 104 quit");
         var lines = Lines();
-        Assert.Contains(At(4.03, "sound play battle"), lines);
+        Assert.Contains(At(6.03, "sound play battle"), lines);
         Assert.Contains(At(5.03, "text GameTimeText \"98\""), lines);
         Assert.Contains(At(102.03, "text GameTimeText \"1\""), lines);
         Assert.Contains(At(103.03, "text GameTimeText \"\""), lines);
@@ -287,7 +287,7 @@ public class GameTests
         Run("4.05 click 992 160; " + Throw + "; 9.5 show; 10 show");
         Assert.DoesNotContain(Shown(9.5), l => l.StartsWith("Explosion"));
         Assert.Contains("Explosion (6.25, -6.25)", Shown(10));
-        Assert.Contains("Explosion (5.50, -6.25)", Shown(10));
+        Assert.Single(Shown(10), l => l == "Explosion (5.50, -6.25)");
         Assert.DoesNotContain(Shown(10), l => l.StartsWith("Bomb"));
         Assert.Equal(new[] { "HouseBlock (8.00, -6.00)", "HouseBlock (8.00, -5.00)" },
             Shown(10).Where(l => l.StartsWith("HouseBlock (7") || l.StartsWith("HouseBlock (8")));

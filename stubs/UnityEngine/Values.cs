@@ -43,6 +43,7 @@ namespace UnityEngine
         public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Cos(float f) => (float)System.Math.Cos(f);
         public static float Abs(float f) => System.Math.Abs(f);
+        public static int Max(int a, int b) => System.Math.Max(a, b);
     }
 
     public static class Random
