@@ -63,9 +63,7 @@ namespace GGJ2019.Scripts
             }
 
             // Degrees to radians. 90° pushes straight up and 180° straight left.
-            const float radFactor = 0.017453292f;
-
-            var radian = radFactor * angle;
+            var radian = Mathf.Deg2Rad * angle;
 
             Carrier = null;
             hasBeenThrown = true;

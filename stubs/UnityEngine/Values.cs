@@ -40,6 +40,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float Deg2Rad = (float)(System.Math.PI / 180);
         public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Cos(float f) => (float)System.Math.Cos(f);
         public static float Abs(float f) => System.Math.Abs(f);
