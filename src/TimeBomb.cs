@@ -55,9 +55,9 @@ namespace GGJ2019.Scripts
             var ps = other.GetComponent<ParticleSystem>();
             // The array length alone decides whether the bomb explodes. Any positive collision
             // size makes it blow up once, on the first iteration.
-            var collisonEvent = new ParticleCollisionEvent[ps.GetSafeCollisionEventSize()];
+            var collisionEvents = new ParticleCollisionEvent[ps.GetSafeCollisionEventSize()];
 
-            foreach (var collision in collisonEvent)
+            foreach (var collision in collisionEvents)
             {
                 Explode();
                 break;
