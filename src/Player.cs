@@ -36,7 +36,7 @@ namespace GGJ2019.Scripts
         /// <summary>
         /// The bomb whose trigger the player currently overlaps, and the candidate for pickup.
         /// </summary>
-        private TimeBomb duplicateBomb = null;
+        private TimeBomb overlappingBomb = null;
         protected Transform liftPoint;
         protected TimeBomb currentCarryingBomb = null;
 
@@ -320,7 +320,7 @@ namespace GGJ2019.Scripts
             if (coll.gameObject.CompareTag("Bomb"))
             {
                 // The trigger collider sits on a child, and the TimeBomb is on its parent.
-                duplicateBomb = coll.gameObject.transform.parent.gameObject.GetComponent<TimeBomb>();
+                overlappingBomb = coll.gameObject.transform.parent.gameObject.GetComponent<TimeBomb>();
             }
         }
 
@@ -330,7 +330,7 @@ namespace GGJ2019.Scripts
             {
                 // Leaving any bomb trigger clears the candidate, even if another bomb is still
                 // overlapped.
-                duplicateBomb = null;
+                overlappingBomb = null;
             }
         }
 
@@ -340,7 +340,7 @@ namespace GGJ2019.Scripts
             {
                 // With empty hands next to a bomb, E picks it up. Otherwise E starts charging a
                 // throw.
-                if (!isCarry && duplicateBomb != null)
+                if (!isCarry && overlappingBomb != null)
                 {
                     TakeOutBomb();
                 }
@@ -376,8 +376,8 @@ namespace GGJ2019.Scripts
             if (currentCarryingBomb == null)
             {
                 // Snaps to the lift point before parenting, so the bomb sits there.
-                duplicateBomb.transform.position = liftPoint.transform.position;
-                currentCarryingBomb = duplicateBomb;
+                overlappingBomb.transform.position = liftPoint.transform.position;
+                currentCarryingBomb = overlappingBomb;
                 currentCarryingBomb.Carrier = liftPoint;
             }
             readyingThrow = false;

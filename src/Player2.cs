@@ -42,7 +42,7 @@ namespace GGJ2019.Scripts
         /// The bomb whose trigger the player is standing in, which is what P picks up. Leaving any
         /// bomb trigger clears it, even when another bomb trigger still overlaps.
         /// </summary>
-        private TimeBomb duplicateBomb = null;
+        private TimeBomb overlappingBomb = null;
         protected TimeBomb currentCarryingBomb = null;
         protected Transform liftPoint;
         /// <summary>
@@ -346,7 +346,7 @@ namespace GGJ2019.Scripts
             {
                 // The Bomb tag is on a child collider, and the TimeBomb component sits on its
                 // parent.
-                duplicateBomb = coll.gameObject.transform.parent.gameObject.GetComponent<TimeBomb>();
+                overlappingBomb = coll.gameObject.transform.parent.gameObject.GetComponent<TimeBomb>();
             }
         }
 
@@ -354,7 +354,7 @@ namespace GGJ2019.Scripts
         {
             if (coll.gameObject.CompareTag("Bomb"))
             {
-                duplicateBomb = null;
+                overlappingBomb = null;
             }
         }
 
@@ -364,7 +364,7 @@ namespace GGJ2019.Scripts
             {
                 // Pressing P near a bomb with empty hands picks it up. Otherwise the press starts
                 // the throw timer, and the release of P throws.
-                if (isCarry == false && duplicateBomb != null)
+                if (isCarry == false && overlappingBomb != null)
                 {
                     TakeOutBomb();
                 }
@@ -402,8 +402,8 @@ namespace GGJ2019.Scripts
         {
             if (currentCarryingBomb == null)
             {
-                duplicateBomb.transform.position = liftPoint.transform.position;
-                currentCarryingBomb = duplicateBomb;
+                overlappingBomb.transform.position = liftPoint.transform.position;
+                currentCarryingBomb = overlappingBomb;
                 currentCarryingBomb.Carrier = liftPoint;
             }
             // Picking up cancels any pending throw timing. The next P press starts a fresh charge
